@@ -1,0 +1,90 @@
+using System;
+using System.ComponentModel;
+using System.Net;
+using System.Windows.Forms;
+
+namespace APUpgrade
+{
+    public partial class Form_upgrate : Form
+    {
+        const string AMAZON_SERVER = "s3.ap-northeast-1.amazonaws.com";
+        const string tool_bucketName = "wellavio-rma-tool"; // s3 bulket name
+        const string tool_file = "RMA_tool.zip"; // The file name only
+        const string exeName = "RMA_analyzer.exe";
+        const string zip_pwd = "ZIP_PASSWORD_PLACEHOLDER";
+        string zipfile_path = Application.StartupPath + "\\RMA_tool.zip";
+
+        public Form_upgrate()
+        {
+            InitializeComponent();
+            Upgrate_tool();
+        }
+
+        public void Upgrate_tool() {
+            try
+            {
+                WebClient client = new WebClient();
+                client.DownloadProgressChanged += ProgressChanged;
+                client.DownloadFileCompleted += Completed;
+                client.DownloadFileAsync(new Uri("https://" + AMAZON_SERVER + "/" + tool_bucketName + "/" + tool_file), zipfile_path);
+            }
+            catch (Exception) { }
+        }
+
+        private void ProgressChanged(object sender, DownloadProgressChangedEventArgs e)
+        {
+            progressBar1.Value = e.ProgressPercentage;
+            percentage.Text = e.ProgressPercentage.ToString() + "%";
+        }
+
+        private void Completed(object sender, AsyncCompletedEventArgs e)
+        {
+            (sender as WebClient).Dispose();
+            ExtractZip();
+            if (!System.IO.File.Exists(exeName))
+            {
+                MessageBox.Show("Please check, RMA_analyzer.exe are not existed!");               
+            }
+            else {
+                System.Diagnostics.Process.Start(exeName);               
+            }
+            Application.Exit();
+        }
+
+        private void ExtractZip()
+        {
+            try
+            {               
+                // check file size
+                System.IO.FileInfo f = new System.IO.FileInfo(zipfile_path);
+                long f_length = f.Length;
+                if (f_length > 10000)
+                {
+                    Ionic.Zip.ZipFile zip1 = Ionic.Zip.ZipFile.Read(zipfile_path);
+                    zip1.Password = zip_pwd;
+                    zip1.ExtractAll(Application.StartupPath, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
+                    zip1.Dispose();
+                }                
+                // delete the zip file...
+                if (System.IO.File.Exists(zipfile_path))
+                {
+                    System.IO.File.Delete(zipfile_path);
+                }
+
+                MessageBox.Show("Upgrade completed!");
+            }
+            catch (Exception)
+            {                
+            }
+        }
+    }
+
+    public class CrashEventProcessing
+    {
+        [System.Diagnostics.Conditional("DEBUG")]
+        public static void Crash_msg_Show(string crash_msg)
+        {
+            MessageBox.Show(crash_msg);
+        }
+    }
+}
