@@ -26,7 +26,7 @@ namespace APUpgrade
                 WebClient client = new WebClient();
                 client.DownloadProgressChanged += ProgressChanged;
                 client.DownloadFileCompleted += Completed;
-                client.DownloadFileAsync(new Uri("https://" + AMAZON_SERVER + "/" + tool_bucketName + "/" + tool_file), zipfile_path);
+                client.DownloadFileAsync(new Uri((System.Configuration.ConfigurationManager.AppSettings["tool_server"] ?? "https://" + AMAZON_SERVER) + "/" + tool_bucketName + "/" + tool_file), zipfile_path);
             }
             catch (Exception) { }
         }
