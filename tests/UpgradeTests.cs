@@ -19,7 +19,7 @@ public class UpgradeTests
     }
 
     // starts the stand-in and APUpgrade.exe, answers every MessageBox, and gives back APUpgrade's folder
-    static string Upgrade(string server_path)
+    static string Upgrade(string server_path, string zip_pwd = "ZIP_PASSWORD_PLACEHOLDER", bool old_tool = false)
     {
         TcpListener free = new TcpListener(IPAddress.Loopback, 0);
         free.Start();
@@ -32,10 +32,14 @@ public class UpgradeTests
         {
             File.Copy(Path.Combine(Output_of("001_APUpgrade"), file), Path.Combine(dir, file));
         }
+        if (old_tool)
+        {
+            File.Copy(Path.Combine(Output_of("002_RMAanalyzer"), "RMA_analyzer.exe"), Path.Combine(dir, "RMA_analyzer.exe"));
+        }
         File.WriteAllText(Path.Combine(dir, "APUpgrade.exe.config"), "<configuration><appSettings><add key=\"tool_server\" value=\"http://127.0.0.1:"
             + port + server_path + "\" /></appSettings></configuration>");
 
-        Process bucket = Process.Start("bash", "\"" + Path.Combine(root, "stubs", "s3_bucket.sh") + "\" \"" + Output_of("002_RMAanalyzer") + "\" " + port);
+        Process bucket = Process.Start("bash", "\"" + Path.Combine(root, "stubs", "s3_bucket.sh") + "\" \"" + Output_of("002_RMAanalyzer") + "\" " + port + " " + zip_pwd);
         try
         {
             for (int i = 0; !Connects(port); i++)
@@ -96,6 +100,18 @@ public class UpgradeTests
 
         Assert.False(File.Exists(Path.Combine(dir, "RMA_analyzer.exe")));
         Assert.False(File.Exists(Path.Combine(dir, "RMA_tool.zip")));
+        Assert.False(Directory.Exists(Path.Combine(dir, "Log")));
+    }
+
+    [Theory]
+    [InlineData("/none", "ZIP_PASSWORD_PLACEHOLDER")]
+    [InlineData("", "WRONG_PASSWORD")]
+    public void Upgrade_that_fails_does_not_start_the_old_RMA_analyzer(string server_path, string zip_pwd)
+    {
+        string dir = Upgrade(server_path, zip_pwd, true);
+
+        // a started RMA_analyzer.exe makes its Log folder at once
+        Thread.Sleep(3000);
         Assert.False(Directory.Exists(Path.Combine(dir, "Log")));
     }
 }

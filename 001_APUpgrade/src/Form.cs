@@ -40,18 +40,29 @@ namespace APUpgrade
         private void Completed(object sender, AsyncCompletedEventArgs e)
         {
             (sender as WebClient).Dispose();
-            ExtractZip();
-            if (!System.IO.File.Exists(exeName))
+            if (e.Error != null || e.Cancelled)
             {
-                MessageBox.Show("Please check, RMA_analyzer.exe are not existed!");               
+                // a failed download leaves a partial file
+                if (System.IO.File.Exists(zipfile_path))
+                {
+                    System.IO.File.Delete(zipfile_path);
+                }
+                MessageBox.Show("Upgrade failed! " + (e.Error != null ? e.Error.Message : "The download was cancelled."));
             }
-            else {
-                System.Diagnostics.Process.Start(exeName);               
+            else if (ExtractZip())
+            {
+                if (!System.IO.File.Exists(Application.StartupPath + "\\" + exeName))
+                {
+                    MessageBox.Show("Please check, RMA_analyzer.exe are not existed!");               
+                }
+                else {
+                    System.Diagnostics.Process.Start(Application.StartupPath + "\\" + exeName);               
+                }
             }
             Application.Exit();
         }
 
-        private void ExtractZip()
+        private bool ExtractZip()
         {
             try
             {               
@@ -60,10 +71,11 @@ namespace APUpgrade
                 long f_length = f.Length;
                 if (f_length > 10000)
                 {
-                    Ionic.Zip.ZipFile zip1 = Ionic.Zip.ZipFile.Read(zipfile_path);
-                    zip1.Password = zip_pwd;
-                    zip1.ExtractAll(Application.StartupPath, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
-                    zip1.Dispose();
+                    using (Ionic.Zip.ZipFile zip1 = Ionic.Zip.ZipFile.Read(zipfile_path))
+                    {
+                        zip1.Password = zip_pwd;
+                        zip1.ExtractAll(Application.StartupPath, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
+                    }
                 }                
                 // delete the zip file...
                 if (System.IO.File.Exists(zipfile_path))
@@ -72,9 +84,12 @@ namespace APUpgrade
                 }
 
                 MessageBox.Show("Upgrade completed!");
+                return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {                
+                MessageBox.Show("Upgrade failed! " + ex.Message);
+                return false;
             }
         }
     }
