@@ -138,6 +138,11 @@ namespace RMA_analyzer
 
                         sw.Dispose();
                     }
+                    else if (sw != null)
+                    {
+                        // a failed write left the file open
+                        sw.Dispose();
+                    }
 
 
                     // running is cleared even when the file was never opened, so later writes are
