@@ -30,16 +30,16 @@ public class UpgradeTests
         Directory.CreateDirectory(dir);
         foreach (string file in new string[] { "APUpgrade.exe", "DotNetZip.dll" })
         {
-            File.Copy(Path.Combine(Output_of("001_APUpgrade"), file), Path.Combine(dir, file));
+            File.Copy(Path.Combine(Output_of("APUpgrade"), file), Path.Combine(dir, file));
         }
         if (old_tool)
         {
-            File.Copy(Path.Combine(Output_of("002_RMAanalyzer"), "RMA_analyzer.exe"), Path.Combine(dir, "RMA_analyzer.exe"));
+            File.Copy(Path.Combine(Output_of("RMA_analyzer"), "RMA_analyzer.exe"), Path.Combine(dir, "RMA_analyzer.exe"));
         }
         File.WriteAllText(Path.Combine(dir, "APUpgrade.exe.config"), "<configuration><appSettings><add key=\"tool_server\" value=\"http://127.0.0.1:"
             + port + server_path + "\" /></appSettings></configuration>");
 
-        Process bucket = Process.Start("bash", "\"" + Path.Combine(root, "stubs", "s3_bucket.sh") + "\" \"" + Output_of("002_RMAanalyzer") + "\" " + port + " " + zip_pwd);
+        Process bucket = Process.Start("bash", "\"" + Path.Combine(root, "stubs", "s3_bucket.sh") + "\" \"" + Output_of("RMA_analyzer") + "\" " + port + " " + zip_pwd);
         try
         {
             for (int i = 0; !Connects(port); i++)
