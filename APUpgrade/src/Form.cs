@@ -12,7 +12,7 @@ namespace APUpgrade
         const string tool_file = "RMA_tool.zip"; // The file name only
         const string exeName = "RMA_analyzer.exe";
         const string zip_pwd = "ZIP_PASSWORD_PLACEHOLDER";
-        string zipfile_path = Application.StartupPath + "\\RMA_tool.zip";
+        string zipfile_path = Application.StartupPath + "\\" + tool_file;
 
         public Form_upgrate()
         {
@@ -67,9 +67,7 @@ namespace APUpgrade
             try
             {               
                 // check file size
-                System.IO.FileInfo f = new System.IO.FileInfo(zipfile_path);
-                long f_length = f.Length;
-                if (f_length > 10000)
+                if (new System.IO.FileInfo(zipfile_path).Length > 10000)
                 {
                     using (Ionic.Zip.ZipFile zip1 = Ionic.Zip.ZipFile.Read(zipfile_path))
                     {
