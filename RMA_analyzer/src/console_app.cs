@@ -177,7 +177,7 @@ namespace RMA_analyzer
 
             for (int i = 0; i < data_len; i++)
             {
-                crc ^= (ushort)((ushort)data[i] << 8);
+                crc ^= (ushort)(data[i] << 8);
 
                 for (int j = 0; j < 8; j++)
                 {
@@ -220,26 +220,16 @@ namespace RMA_analyzer
 
         public UInt32 ADCvoltageToVoltage_mv(UInt32 voltage_adc)
         {
-            UInt32 voltage_mv = 0;
-
-
             // This scales a 12-bit reading against 5 V: 4095 gives 5000 mV and 2048 gives 2500 mV.
             // The unsigned product overflows when voltage_adc is above 858993.
-            voltage_mv = (UInt32)(voltage_adc * 5 * 1000 / 4095);
-
-            return voltage_mv;
+            return voltage_adc * 5 * 1000 / 4095;
         }
 
         public UInt32 ADCvoltage_mVToVoltage_mv(UInt32 voltage_adc)
         {
 
-            UInt32 voltage_mv = 0;
-
-
             // The integer division truncates, so 8190 gives 10 and any value below 819 gives 0.
-            voltage_mv = (UInt32)(voltage_adc * 5 / 4095);
-
-            return voltage_mv;
+            return voltage_adc * 5 / 4095;
         }
 
         public double ADCCurrentToCurrent_mA(UInt32 Current_adc, UInt32 Current_zero_adc)
@@ -255,7 +245,7 @@ namespace RMA_analyzer
                 Current_adc_offset = Current_zero_adc - Current_adc;
 
                 // One count is about 0.6357 mA, so an offset of 1000 gives about 635.7 mA.
-                Current_mA = (double)((Current_adc_offset) * 2500.0 * 100000.0 / 65535.0 / 6000.0);
+                Current_mA = Current_adc_offset * 2500.0 * 100000.0 / 65535.0 / 6000.0;
 
 
             }
@@ -263,7 +253,7 @@ namespace RMA_analyzer
             {
                 Current_adc_offset = Current_adc - Current_zero_adc;
 
-                Current_mA = (double)((-1.0 * Current_adc_offset) * 2500.0 * 100000.0 / 65535.0 / 6000.0);
+                Current_mA = -1.0 * Current_adc_offset * 2500.0 * 100000.0 / 65535.0 / 6000.0;
 
             }
 
